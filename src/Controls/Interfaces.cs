@@ -1,7 +1,6 @@
 using System.Windows;
 using CalroVex.CommonComponents.General;
 using CalroVex.CommonComponents.ResultsHandler.InstrumentGeneral;
-using CalroVex.CommonComponents.ResultsHandler.System;
 using CalroVex.Utils;
 
 namespace CalroVex.VelroLio.Controls

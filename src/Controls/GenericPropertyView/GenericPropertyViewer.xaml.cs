@@ -11,6 +11,8 @@ namespace CalroVex.VelroLio.Controls.GenericPropertyView
         public GenericPropertyViewer()
         {
             InitializeComponent();
+            // One row per public property of whatever object the viewer is given.
+            DataContextChanged += (sender, e) => GenericPropertyDataGrid.ItemsSource = e.NewValue == null ? null : GenericPropertyWrapper.ForObject(e.NewValue);
         }
 
         /// <summary>

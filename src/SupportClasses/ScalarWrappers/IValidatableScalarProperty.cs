@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using CalroVex.CommonComponents.General;
 using CalroVex.CommonComponents.ResultsHandler.InstrumentGeneral;
-using CalroVex.CommonComponents.ResultsHandler.System;
 using CalroVex.VelroLio.SupportClasses.Validators;
 
 namespace CalroVex.VelroLio.SupportClasses.ScalarWrappers

@@ -1,4 +1,3 @@
-using PublicInterfaces;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
@@ -180,7 +179,7 @@ namespace CalroVex.VelroLio.SupportClasses.ScalarWrappers
      }
      double result = 0;
      NumberParseErrorCode error = NumberParseErrorCode.NoError;
-     if (!(Variable as IVariableParse).TryParse(value, VariablesHandler.VariablePreferences, null, ref result, ref error))
+     if (!(Variable as IVariableParse).TryParse(value, VariablesHandler.VariablePreferences, null, out result, out error))
      {
       ErrorsContainer.SetErrors("Value", new List<string>() { "Invalid value" });
       return;

@@ -27,6 +27,10 @@ namespace CalroVex.VelroLio.SupportClasses.Validators
 
         public string Range;
 
+        public DynamicRangeInclusionValidator(string minPropertyName, string maxPropertyName, string inclusionsPropertyName) : this(minPropertyName, maxPropertyName, inclusionsPropertyName, null)
+        {
+        }
+
         public DynamicRangeInclusionValidator(string minPropertyName, string maxPropertyName, string inclusionsPropertyName, string variableConstant, bool absoluteRange = false)
         {
             _minPropertyName = minPropertyName;

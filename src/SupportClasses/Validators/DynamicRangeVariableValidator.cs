@@ -25,6 +25,10 @@ namespace CalroVex.VelroLio.SupportClasses.Validators
 
         public string Range;
 
+        public DynamicRangeVariableValidator(string minPropertyName, string maxPropertyName) : this(minPropertyName, maxPropertyName, null, null)
+        {
+        }
+
         public DynamicRangeVariableValidator(string minPropertyName, string maxPropertyName, string variableConstant, bool absoluteRange = false) : this(minPropertyName, maxPropertyName, null, variableConstant, absoluteRange)
         {
 

@@ -109,15 +109,16 @@ namespace CalroVex.VelroLio.SupportClasses.Validators
 
             //As a precaution - to avoid unhandled exception, For example : 999..5467
             bool decimalencountered = false;
+            int removed = 0;
             // Only the second and later '.' are removed, which keeps "999..5467" from failing.
-            // Removing a character shifts the indices for the rest of the scan.
+            // Each removal shifts the rest of newVal left, so the count removed is subtracted.
             for(int x = 0; x < value.Count(); x++)
             {
                 if(value[x] == '.')
                 {
                     if(decimalencountered)
                     {
-                        newVal = newVal.Remove(x, 1);
+                        newVal = newVal.Remove(x - removed++, 1);
                     }
                     decimalencountered = true;
                 }

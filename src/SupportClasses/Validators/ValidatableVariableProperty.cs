@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TAUtils.Collections;
 using CalroVex.PrismUtility;
 using CalroVex.CommonComponents.Variables;
 using CalroVex.CommonComponents.General;

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using CalroVex.CommonComponents.General;
 using CalroVex.CommonComponents.ResultsHandler;
 using CalroVex.CommonComponents.ResultsHandler.InstrumentGeneral;
-using CalroVex.CommonComponents.ResultsHandler.System;
 using CalroVex.VelroLio.SupportClasses.ScalarWrappers;
 using CalroVex.Utils;
 
