@@ -297,8 +297,8 @@ namespace CalroVex.VelroLio.SupportClasses.ScalarWrappers
         {
             if (scalar.IsList)
             {
-                // The flag is set here but cleared only by the SuperValueChanged handler, so after
-                // an add or remove it stays set and later value changes are skipped.
+                // The flag is set while the wrappers are synced and cleared afterwards, so later
+                // value changes of the scalar still reach the wrappers.
                 ignoreScalarChanges = true;
                 //update validatables
                 if (ScalarReference.Count != DoubleValues.Count)
@@ -312,8 +312,8 @@ namespace CalroVex.VelroLio.SupportClasses.ScalarWrappers
                         DoubleValues[i].DoubleValue = ScalarReference.GetDouble(i);
                     }
                 }
-                
-                
+
+                ignoreScalarChanges = false;
             }
             
         }

@@ -32,7 +32,7 @@ namespace CalroVex.VelroLio.SupportClasses.ScalarWrappers
 
   #region Construction and Initialization
   private object lockObject = new object();
-  public ValidatableScalarProperty(Scalar scalar, List<ILimitsPool> limits, bool truncate = false, int precision = -1) : base(0.0, 0.0, 0.0, scalar.Id, truncate, precision)
+  public ValidatableScalarProperty(Scalar scalar, List<ILimitsPool> limits, bool truncate = false, int precision = -1) : base(0.0, 0.0, 0.0, scalar.VariableId, truncate, precision)
   {
    ScalarReference = scalar;
    Limits = limits;
@@ -185,6 +185,8 @@ namespace CalroVex.VelroLio.SupportClasses.ScalarWrappers
       return;
      }
      DoubleValue = result;
+     // An unchanged value skips validation in DoubleValue, which would leave a parse error standing.
+     ValidateProperty("Value");
     }
 
     // The scalar is updated only when the value is numeric, not a list, and passes validation.
