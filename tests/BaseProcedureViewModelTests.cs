@@ -94,6 +94,7 @@ namespace CalroVex.VelroLio.Tests
 
             scalar.SetNumericValue(60);
             Assert.Equal("60.00", temperature.Value);
+            Assert.Equal(60, temperature.ValueAsInt);
             Assert.Empty(Errors(temperature));
         }
 
@@ -117,6 +118,22 @@ namespace CalroVex.VelroLio.Tests
             }
 
             Assert.Equal("Enter a value in range 50.00 to 100.00 °C", Assert.Single(Errors(temperature)));
+        }
+
+        [Fact]
+        public void DisposedPropertyNoLongerFollowsItsLimits()
+        {
+            IValidatableScalarProperty temperature = NewViewModel().ValidatableProperties["Temperature"];
+            temperature.Value = "150";
+            temperature.Dispose();
+
+            using (var revalidated = new ManualResetEventSlim())
+            {
+                temperature.ErrorsChanged += (sender, e) => revalidated.Set();
+                _procedure.Limits.SetLimit(ProcedureFixture.TemperatureRange, 0, 200);
+
+                Assert.False(revalidated.Wait(TimeSpan.FromSeconds(1)));
+            }
         }
 
         [Fact]
@@ -177,6 +194,9 @@ namespace CalroVex.VelroLio.Tests
             Assert.Equal(48, scalar.Count);
             Assert.Equal(48, flows.DoubleValues.Count);
             Assert.Equal("mL/min", flows.Units);
+
+            AppVariablesHelper.VariablesHandler = null;
+            Assert.Equal("Null", flows.Units);
         }
 
         [Fact]
@@ -238,6 +258,9 @@ namespace CalroVex.VelroLio.Tests
             _procedure.Bucket.Commit();
             Assert.NotSame(flows, viewModel.ListScalars["Flows"]);
             Assert.Equal(4, viewModel.ListScalars["Flows"].DoubleValues.Count);
+            IScalarStringProperty label = viewModel.StringProperties["Label"];
+            IScalarBooleanListProperty gases = viewModel.BoolListScalars["Gases"];
+            IScalarScalarListProperty gas = viewModel.ScalarListScalars["GasSelection"];
 
             viewModel.Dispose();
             thumbnails = 0;
@@ -246,6 +269,27 @@ namespace CalroVex.VelroLio.Tests
             _procedure.Bucket.Commit();
             Assert.Equal(0, thumbnails);
             Assert.Equal(2, viewModel.DocChanges);
+            _procedure.Scalar("Label").SetValue("after");
+            Assert.Equal("first", label.Value);
+            Assert.Null(gases.BoolValues);
+            Assert.Null(gas.ScalarStrings);
+        }
+
+        /// <summary>
+        /// A document that holds no procedure.
+        /// </summary>
+        private class DocWithoutProcedure : IResultsDoc, IHasProcedure
+        {
+            public ChangeEvents Events { get; } = new ChangeEvents();
+            public Procedure Procedure => null;
+        }
+
+        [Fact]
+        public void DocWithoutAProcedureIsUnlimited()
+        {
+            var viewModel = new BaseProcedureViewModel(new DocWithoutProcedure(), _procedure.Bucket, _procedure.LimitsList);
+
+            Assert.True(viewModel.UnlimitedMode);
         }
 
         [Fact]

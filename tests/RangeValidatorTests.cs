@@ -80,6 +80,36 @@ namespace CalroVex.VelroLio.Tests
         }
 
         [Fact]
+        public void VariableGivenAsGuidTextFormatsTheMessage()
+        {
+            string temperature = VariableConstants.Temperature.ToString();
+
+            Assert.Equal("1.00 to 10.00 units °C", Check(new DynamicRangeVariableValidator("Min", "Max", temperature), "11"));
+            Assert.Equal("1.00 to 10.00 inclusive, or 0.00", Check(new DynamicRangeInclusionValidator("Min", "Max", "Allowed", temperature), "20"));
+        }
+
+        [Fact]
+        public void NumbersAndNullAreCheckedWithoutThrowing()
+        {
+            var variable = new DynamicRangeVariableValidator("Min", "Max", "Temperature");
+            var inclusion = new DynamicRangeInclusionValidator("Min", "Max", "Allowed", "Temperature");
+
+            Assert.Null(Check(variable, 5.0));
+            Assert.Equal("1.00 to 10.00 units °C", Check(variable, 11.0));
+            Assert.Null(Check(inclusion, 0.0));
+            Assert.Equal("1.00 to 10.00 inclusive, or 0.00", Check(inclusion, 20.0));
+            Assert.Null(Check(new DynamicRangeVariableValidator("Min", "Max"), null));
+        }
+
+        [Fact]
+        public void ConstantNamedWithoutAVariablesHandlerIsReported()
+        {
+            AppVariablesHelper.VariablesHandler = null;
+
+            Assert.Equal("Cannot get VariablesHandler", Check(new DynamicRangeInclusionValidator("Min", "Max", "Allowed", "Temperature"), "5"));
+        }
+
+        [Fact]
         public void InclusionValidatorAcceptsAllowedValuesAndListsThemInTheVariablesFormat()
         {
             var validator = new DynamicRangeInclusionValidator("Min", "Max", "Allowed", "Temperature");

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using CalroVex.CommonComponents.Variables;
 using CalroVex.ThermalResources.Properties;
 using CalroVex.VelroLio.SupportClasses.Validators;
@@ -70,6 +71,18 @@ namespace CalroVex.VelroLio.Tests
 
             property.Value = "x";
             Assert.Equal(Resources.InvalidCharInput, Assert.Single(Errors(property)));
+
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                property.Value = "1,239";
+                Assert.Equal(1.23, property.DoubleValue);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
     }
 }

@@ -49,13 +49,15 @@ namespace CalroVex.VelroLio.Controls
                 _timer?.Dispose();
                 // The callback runs on a thread-pool thread, so UpdateSource goes through the
                 // Dispatcher; CanBind is checked again because the binding may have changed state
-                // during the delay.
-                _timer = new Timer(o =>
+                // during the delay. The callback disposes its own timer, never a newer one.
+                Timer timer = null;
+                _timer = timer = new Timer(o =>
                 {
                     if(CanBind(bindingExpression))
                         Dispatcher.Invoke(() => bindingExpression?.UpdateSource());
-                    _timer.Dispose();
-                }, null, 200, Timeout.Infinite);
+                    timer.Dispose();
+                }, null, Timeout.Infinite, Timeout.Infinite);
+                timer.Change(200, Timeout.Infinite);
             } // eo if
 
             base.OnTextChanged(e);

@@ -47,7 +47,7 @@ namespace CalroVex.VelroLio.Controls.GenericPropertyView
             {
                 if (genericPropertyWrapper.IsDictionary)
                 {
-                    var collectionInterfaces = new[] { typeof(ICollection) };
+                    var collectionInterfaces = new[] { typeof(ICollection), typeof(ICollection<>) };
                     // Assumes a generic type whose first two arguments are key and value.
                     var keyType = genericPropertyWrapper.PropertyType.GetGenericArguments()[0];
                     var valueType = genericPropertyWrapper.PropertyType.GetGenericArguments()[1];
@@ -59,9 +59,9 @@ namespace CalroVex.VelroLio.Controls.GenericPropertyView
 
                     if (IsSimpleType(keyType) && !IsSimpleType(valueType))
                     {
-                        // Value types implementing the non-generic ICollection get the list
-                        // variant.
-                        if (valueType.GetInterfaces().Any(t => collectionInterfaces.Any(i => i == t || t.IsGenericType && i == t.GetGenericTypeDefinition())))
+                        // Value types that are or implement ICollection or ICollection<T>, such as
+                        // IList<MyClass>, get the list variant.
+                        if (valueType.GetInterfaces().Append(valueType).Any(t => collectionInterfaces.Any(i => i == t || t.IsGenericType && i == t.GetGenericTypeDefinition())))
                             return element.FindResource("DictionaryListSimpleKey") as DataTemplate;
 
                         return element.FindResource("DictionarySimpleKey") as DataTemplate;
@@ -72,7 +72,7 @@ namespace CalroVex.VelroLio.Controls.GenericPropertyView
 
                     if (!IsSimpleType(keyType) && !IsSimpleType(valueType))
                     {
-                        if (valueType.GetInterfaces().Any(t => collectionInterfaces.Any(i => i == t || t.IsGenericType && i == t.GetGenericTypeDefinition())))
+                        if (valueType.GetInterfaces().Append(valueType).Any(t => collectionInterfaces.Any(i => i == t || t.IsGenericType && i == t.GetGenericTypeDefinition())))
                             return element.FindResource("DictionaryList") as DataTemplate;
 
                         return element.FindResource("Dictionary") as DataTemplate;

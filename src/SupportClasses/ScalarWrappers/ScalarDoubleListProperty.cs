@@ -200,8 +200,9 @@ namespace CalroVex.VelroLio.SupportClasses.ScalarWrappers
                 {
                     foreach (var item in this._doubleValues)
                     {
-                        // Elements from GetDoubleListFromScalar already carry this handler, so
-                        // assigning that list subscribes them twice.
+                        // Elements from GetDoubleListFromScalar already carry this handler, so it
+                        // is taken off first and each element is subscribed once.
+                        item.PropertyChanged -= new PropertyChangedEventHandler(Validatable_PropertyChanged);
                         item.PropertyChanged += new PropertyChangedEventHandler(Validatable_PropertyChanged);
                     }
 
@@ -231,12 +232,6 @@ namespace CalroVex.VelroLio.SupportClasses.ScalarWrappers
             {
                 if (this.ScalarReference.VariableId != Guid.Empty)
                 {
-                    IVariableDisplay variableToUse = AppVariablesHelper.VariablesHandler.GetVariable(this.ScalarReference.VariableId);
-                    if (variableToUse == null)
-                    {
-                        throw new System.ArgumentNullException("variable");
-                    }
-
                     IVariablesHandler varHandler = AppVariablesHelper.VariablesHandler;
                     if ((varHandler == null) || (varHandler.VariablePreferences == null))
                     {
@@ -244,6 +239,13 @@ namespace CalroVex.VelroLio.SupportClasses.ScalarWrappers
                         // shown.
                         return "Null"; // shutting down
                     }
+
+                    IVariableDisplay variableToUse = varHandler.GetVariable(this.ScalarReference.VariableId);
+                    if (variableToUse == null)
+                    {
+                        throw new System.ArgumentNullException("variable");
+                    }
+
                     return variableToUse.GetCurrentUnits(varHandler.VariablePreferences, varHandler.UserOverrides);
                 }
                 else

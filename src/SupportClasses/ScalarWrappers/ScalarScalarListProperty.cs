@@ -135,9 +135,9 @@ namespace CalroVex.VelroLio.SupportClasses.ScalarWrappers
                 {
                     IVariablesHandler varHandler = AppVariablesHelper.VariablesHandler;
                     // The scalar's numeric value is truncated to an index into ScalarIds; an index
-                    // past the end gives null.
+                    // past the end, or a negative one such as -1 for no selection, gives null.
                     int index = (int)this.ScalarReference.GetNumericValue();
-                    if (this.ScalarIds != null && this.ScalarIds.Count > index)
+                    if (this.ScalarIds != null && index >= 0 && this.ScalarIds.Count > index)
                     {
                         return varHandler.GetVariable(this.ScalarIds[index]);
                     }

@@ -150,11 +150,11 @@ namespace CalroVex.VelroLio.SupportClasses.ScalarWrappers
 
     }
     // With no handler, fixed-point format is used and precision is clamped to at least 0, so -1
-    // gives "f0".
+    // gives "f0"; below -1 the value is first rounded to tens, hundreds and so on.
     var precision = Precision;
     precision = Math.Max(precision, 0);
     var approx = _value;
-    if (precision < 0)
+    if (Precision < -1)
     {
      approx = TruncateToPrecision(_value, Precision);
     }
@@ -438,8 +438,10 @@ namespace CalroVex.VelroLio.SupportClasses.ScalarWrappers
       // The field is set directly, not through DoubleValue, so a value that came from the scalar
       // is not written back to it.
       _value = dblVal;
+      _valueAsInt = (Int32)dblVal;
       RaisePropertyChanged("Value");
       RaisePropertyChanged("DoubleValue");
+      RaisePropertyChanged("ValueAsInt");
       this.ValidateProperty(null);
       _lastInput = Value;
      }
@@ -525,11 +527,19 @@ namespace CalroVex.VelroLio.SupportClasses.ScalarWrappers
   {
    lock (lockObject)
    {
-    // Runs under the lock so no value-change handler runs while the object is being disposed.
+    // Runs under the lock so no value-change handler runs while the object is being disposed; the
+    // limit pools are unhooked too, so they no longer revalidate it.
     base.Dispose();
     if (_scalarReference != null)
     {
      _scalarReference.SuperValueChanged -= _scalarReference_SuperValueChanged;
+    }
+    if (_limits != null)
+    {
+     foreach (ILimitsPool limitsPool in _limits)
+     {
+      limitsPool.Events.OnChanged -= limitsPool_Changed;
+     }
     }
     isDisposed = true;
    }

@@ -81,22 +81,23 @@ namespace CalroVex.VelroLio.SupportClasses.Validators
             double maxValue = double.Parse(maxProp.GetValue(validationContext.ObjectInstance, null).ToString());
             List<double> inclusionList = (List<double>)inclusionProp.GetValue(validationContext.ObjectInstance, null);
 
-            // An infinite bound on either side means "no limit", so every value passes without
-            // formatting any message.
-            if (double.IsNegativeInfinity(minValue) || double.IsPositiveInfinity(maxValue))
+            // Infinite bounds on both sides mean "no limit", so every value passes without
+            // formatting any message; with one, the other bound is still checked.
+            if (double.IsNegativeInfinity(minValue) && double.IsPositiveInfinity(maxValue))
             {
                 return null;
             }
 
-            Guid variableGuid = Guid.Empty;
+            Guid variableGuid = _variableGuid;
             double valueAsDouble = 0;
             string minText = "";
             string maxText = "";
             List<string> inclusionStringList = new List<string>();
 
-            // The variable GUID is found in this order: a Guid property on the validated object,
-            // then a field on VariableConstants, then a field on ThermalVariableConstants. If none
-            // matches it stays empty and plain numbers are used.
+            // The variable GUID is the one given to the constructor, else found in this order: a
+            // Guid property on the validated object, then a field on VariableConstants, then a
+            // field on ThermalVariableConstants. If none matches it stays empty and plain numbers
+            // are used.
             if (_variableConstant != null)
             {
                 PropertyInfo prop = validationContext.ObjectType.GetProperty(_variableConstant);
@@ -136,7 +137,7 @@ namespace CalroVex.VelroLio.SupportClasses.Validators
                 }
                 else
                 {
-                    if (!double.TryParse(value.ToString(), out valueAsDouble))
+                    if (!double.TryParse(value?.ToString(), out valueAsDouble))
                     {
                         return null;
                     }
@@ -147,21 +148,24 @@ namespace CalroVex.VelroLio.SupportClasses.Validators
             }
             else
             {
+                if (handler == null)
+                {
+                    return new ValidationResult($"Cannot get {nameof(AppVariablesHelper.VariablesHandler)}");
+                }
+
                 IVariableDisplay variable = AppVariablesHelper.VariablesHandler.GetVariable(variableGuid);
                 // Only variables that can parse input get unit-aware text; otherwise valueAsDouble
                 // stays 0 and the min and max texts stay empty.
                 if (variable is IVariableParse convertable && handler != null)
                 {
-                    if (handler == null)
-                    {
-                        return new ValidationResult($"Cannot get {nameof(AppVariablesHelper.VariablesHandler)}");
-                    }
-
-                    // The input is parsed in the user's preferred units, and the bounds and
-                    // allowed values are formatted the same way so the message matches what the
-                    // user typed.
-                    convertable.TryParse((string)value, handler.VariablePreferences, null, out valueAsDouble,
-                        out var error);
+                    // Text input is parsed in the user's preferred units, a number is taken as it
+                    // is, and the bounds and allowed values are formatted the same way so the
+                    // message matches what the user typed.
+                    if (value is string text)
+                        convertable.TryParse(text, handler.VariablePreferences, null, out valueAsDouble,
+                            out var error);
+                    else
+                        double.TryParse(value?.ToString(), out valueAsDouble);
                     minText = variable.Format(minValue, handler.VariablePreferences, handler.UserOverrides);
                     maxText = variable.Format(maxValue, handler.VariablePreferences, handler.UserOverrides);
 
@@ -203,7 +207,7 @@ namespace CalroVex.VelroLio.SupportClasses.Validators
             {
                 // In absolute mode the magnitude is checked, so with min 1 and max 10, both -5 and
                 // 5 pass. Any value in the inclusion list passes regardless of the range.
-                if (!(Math.Abs(valueAsDouble) < minValue || Math.Abs(valueAsDouble) > maxValue) || inclusionList.Contains(valueAsDouble))
+                if (!(double.IsNaN(valueAsDouble) || Math.Abs(valueAsDouble) < minValue || Math.Abs(valueAsDouble) > maxValue) || inclusionList.Contains(valueAsDouble))
                 {
                     return null;
                 }

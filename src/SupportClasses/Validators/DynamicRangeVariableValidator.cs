@@ -83,13 +83,14 @@ namespace CalroVex.VelroLio.SupportClasses.Validators
             double minValue = double.Parse(minProp.GetValue(validationContext.ObjectInstance, null).ToString());
             double maxValue = double.Parse(maxProp.GetValue(validationContext.ObjectInstance, null).ToString());
 
-            // An infinite bound means no limit, so the value always passes.
-            if (double.IsNegativeInfinity(minValue) || double.IsPositiveInfinity(maxValue))
+            // Two infinite bounds mean no limit, so the value always passes; with one, the other
+            // bound is still checked.
+            if (double.IsNegativeInfinity(minValue) && double.IsPositiveInfinity(maxValue))
             {
                 return null;
             }
 
-            Guid variableGuid = Guid.Empty;
+            Guid variableGuid = _variableGuid;
             double valueAsDouble = 0;
             if (_variableConstant != null)
             {
@@ -132,7 +133,7 @@ namespace CalroVex.VelroLio.SupportClasses.Validators
                 }
                 else
                 {
-                    if (!double.TryParse(value.ToString(), out valueAsDouble))
+                    if (!double.TryParse(value?.ToString(), out valueAsDouble))
                     {
                         return null;
                     }
@@ -143,17 +144,21 @@ namespace CalroVex.VelroLio.SupportClasses.Validators
             }
             else
             {
+                if (handler == null)
+                {
+                    return new ValidationResult($"Cannot get {nameof(AppVariablesHelper.VariablesHandler)}");
+                }
+
                 IVariableDisplay variable = AppVariablesHelper.VariablesHandler.GetVariable(variableGuid);
                 if (variable is IVariableParse convertable && handler != null)
                 {
-                    if (handler == null)
-                    {
-                        return new ValidationResult($"Cannot get {nameof(AppVariablesHelper.VariablesHandler)}");
-                    }
-
-                    // If parsing fails, valueAsDouble keeps whatever TryParse leaves there and the
-                    // range check below decides the result.
-                    convertable.TryParse((string)value, handler.VariablePreferences, null, out valueAsDouble, out var error);
+                    // Text is parsed in the user's units; a number is taken as it is. If parsing
+                    // fails, valueAsDouble keeps whatever TryParse leaves there and the range check
+                    // below decides the result.
+                    if (value is string text)
+                        convertable.TryParse(text, handler.VariablePreferences, null, out valueAsDouble, out var error);
+                    else
+                        double.TryParse(value?.ToString(), out valueAsDouble);
                     minText = variable.Format(minValue, handler.VariablePreferences, handler.UserOverrides);
                     maxText = variable.Format(maxValue, handler.VariablePreferences, handler.UserOverrides);
                     // The current unit text becomes the third format argument of the message.
@@ -204,7 +209,7 @@ namespace CalroVex.VelroLio.SupportClasses.Validators
             {
                 // Absolute mode compares the magnitude, so negative values are checked the same as
                 // positive ones.
-                if (!(Math.Abs(valueAsDouble) < minValue || Math.Abs(valueAsDouble) > maxValue))
+                if (!(double.IsNaN(valueAsDouble) || Math.Abs(valueAsDouble) < minValue || Math.Abs(valueAsDouble) > maxValue))
                 {
                     return null;
                 }

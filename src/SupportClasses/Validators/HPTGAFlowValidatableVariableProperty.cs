@@ -21,7 +21,7 @@ namespace CalroVex.VelroLio.SupportClasses.Validators
         private bool _enabled;
         /// <summary>
         /// These are the other flows in the same blend; their enabled values count toward
-        /// TotalValue. The list is shared by reference, never owned.
+        /// TotalValue. The flows are shared by reference; the list is this property's own.
         /// </summary>
         private List<IHPTGAFlowValidatableVariableProperty> _referenceProperties;
 
@@ -240,9 +240,9 @@ namespace CalroVex.VelroLio.SupportClasses.Validators
             Truncate = castObject.Truncate;
             MaxTotalValue = castObject.MaxTotalValue;
             Enabled = castObject.Enabled;
-            // The reference list is shared with the source, not copied, so the clone validates
-            // against the same siblings.
-            _referenceProperties = castObject._referenceProperties;
+            // The reference list is copied, not shared, so the clone validates against the same
+            // siblings while clearing or adding on either leaves the other's list alone.
+            _referenceProperties = castObject._referenceProperties == null ? null : new List<IHPTGAFlowValidatableVariableProperty>(castObject._referenceProperties);
         }
 
         #endregion // IDeepCopyableFrom<ValidatableProperty> Members

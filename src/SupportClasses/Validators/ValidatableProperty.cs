@@ -61,12 +61,11 @@ namespace CalroVex.VelroLio.SupportClasses.Validators
                 }
 
                 int formatDecimals = _precision;
-                // Clamps the precision at 0, so the truncation branch below cannot run.
                 formatDecimals = Math.Max(formatDecimals, 0);    //only negative value is already handled, null case default to 0th decimal
 
                 double valueToFormat = _value;
                 //negative value case, truncate and reset formatedecimals to 0 for formatting
-                if(formatDecimals < 0)
+                if(_precision < 0)
                 {
                     valueToFormat =  TruncateToPrecision(_value, _precision);
                 }
@@ -253,9 +252,12 @@ namespace CalroVex.VelroLio.SupportClasses.Validators
             Precision = other.Precision;
             MinValue = other.MinValue;
             MaxValue = other.MaxValue;
-            // The value is copied into the field without notification; ReValidate then refreshes
-            // the errors for the copied bounds.
+            // The value is copied into the field, its text taken from the source, and bindings are
+            // told; ReValidate then refreshes the errors for the copied bounds.
             _value = other.DoubleValue;
+            _lastInput = other.Value;
+            RaisePropertyChanged(nameof(DoubleValue));
+            RaisePropertyChanged(nameof(Value));
             ReValidate();
         }
         #endregion

@@ -105,7 +105,7 @@ namespace CalroVex.VelroLio.SupportClasses.Validators
 
                 double valueToFormat = _value;
                 //negative value case, truncate and reset formatedecimals to 0 for formatting
-                if (formatDecimals < 0)
+                if (_precision < 0)
                 {
                     valueToFormat = ValidatableProperty.TruncateToPrecision(_value, _precision);
                 }
@@ -153,9 +153,12 @@ namespace CalroVex.VelroLio.SupportClasses.Validators
             Precision = other.Precision;
             MinValue = other.MinValue;
             MaxValue = other.MaxValue;
-            // Sets the field directly so no change notification is raised; SetInclusions then
-            // revalidates.
+            // Sets the field directly, takes the source's text and tells bindings; SetInclusions
+            // then revalidates.
             _value = other.DoubleValue;
+            _lastInput = other.Value;
+            RaisePropertyChanged(nameof(DoubleValue));
+            RaisePropertyChanged(nameof(Value));
             SetInclusions(other.Inclusions);
         }
     }

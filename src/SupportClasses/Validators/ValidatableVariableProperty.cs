@@ -167,14 +167,15 @@ namespace CalroVex.VelroLio.SupportClasses.Validators
                 {
                     // With no variables handler a plain fixed-point format is used; negative
                     // precision is clamped to zero, e.g. precision -1 gives "f0" and 2.5 shows as
-                    // "2" or "3" by rounding.
+                    // "2" or "3" by rounding, and below -1 the value is first rounded to tens,
+                    // hundreds and so on.
                     int precision = Precision;
 
                     precision = System.Math.Max(precision, 0);
 
                     double value = _value;
 
-                    if (precision < 0)
+                    if (Precision < -1)
                     {
                         value = TruncateToPrecision(_value, Precision);
                     }
@@ -212,10 +213,10 @@ namespace CalroVex.VelroLio.SupportClasses.Validators
                                 // truncate toward zero too (-1.239 gives -1.23).
                                 valueToTruncate = System.Math.Truncate(valueToTruncate * System.Math.Pow(10, precision)) / System.Math.Pow(10, precision);
 
-                                // The truncated number is passed on as invariant text, so it is
-                                // converted from display units into stored units like any other
-                                // input.
-                                parsedValue = ConvertFromDisplay(VariableGuid, valueToTruncate.ToString(System.Globalization.CultureInfo.InvariantCulture), out parseError);
+                                // The truncated number is passed on as text in the current culture,
+                                // as it was typed, so it is converted from display units into stored
+                                // units like any other input.
+                                parsedValue = ConvertFromDisplay(VariableGuid, valueToTruncate.ToString(System.Globalization.CultureInfo.CurrentCulture), out parseError);
                             }
                             else
                             {
@@ -358,17 +359,17 @@ namespace CalroVex.VelroLio.SupportClasses.Validators
             {
                 if (VariableGuid != Guid.Empty)
                 {
+                    if (VariablesHandler == null || VariablesHandler.VariablePreferences == null)
+                    {
+                        return "Null";
+                    }
                     // Grab the variable
-                    IVariableDisplay variable = AppVariablesHelper.VariablesHandler.GetVariable(VariableGuid);
+                    IVariableDisplay variable = VariablesHandler.GetVariable(VariableGuid);
                     if (variable == null)
                     {
                         // A non-empty id whose variable cannot be found is treated as a hard error
                         // rather than shown as blank units.
                         throw new ArgumentNullException("variable");
-                    }
-                    if (VariablesHandler == null || VariablesHandler.VariablePreferences == null)
-                    {
-                        return "Null";
                     }
                     // Attempt to get the units
                     return variable.GetCurrentUnits(VariablesHandler.VariablePreferences, VariablesHandler.UserOverrides);
@@ -483,6 +484,7 @@ namespace CalroVex.VelroLio.SupportClasses.Validators
             CheckParameter.ForAsFailure(castObject, null);
 
             VariableGuid = castObject.VariableGuid;
+            Variable = castObject.Variable;
             Truncate = castObject.Truncate;
 
             // Update the error state of this object
@@ -504,9 +506,9 @@ namespace CalroVex.VelroLio.SupportClasses.Validators
                 {
                     _variablesHandler.VariablePreferences.PreferenceChanged -= VariablePreferences_PreferenceChanged;
                 }
+                // Clearing the handler makes a late preference callback return early.
+                _variablesHandler = null;
             }
-            // Clearing the handler makes a late preference callback return early.
-            _variablesHandler = null;
         }
 
         #endregion // IDeepCopyableFrom<ValidatableProperty> Members

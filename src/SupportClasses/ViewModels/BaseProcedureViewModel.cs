@@ -502,14 +502,15 @@ namespace CalroVex.VelroLio.SupportClasses.ViewModels
         }
 
         /// <summary>
-        /// True when there is no doc or the procedure has no express-mode scalar. Otherwise it is
-        /// the negation of that scalar's boolean, so express mode on means UnlimitedMode is false.
+        /// True when there is no doc, no procedure or the procedure has no express-mode scalar.
+        /// Otherwise it is the negation of that scalar's boolean, so express mode on means
+        /// UnlimitedMode is false.
         /// </summary>
         public bool UnlimitedMode
         {
             get
             {
-                if (this.Doc == null ||
+                if (this.Doc == null || ((IHasProcedure)this.Doc).Procedure == null ||
                     !((IHasProcedure)this.Doc).Procedure.ScalarPool.ContainsScalar(ScalarIds.ProcedureExpressMode))
                     return true;
 
@@ -664,6 +665,9 @@ namespace CalroVex.VelroLio.SupportClasses.ViewModels
             this.ValidatableProperties = null;
             this.ListScalars = null;
             this.BooleanProperties = null;
+            this.StringProperties = null;
+            this.BoolListScalars = null;
+            this.ScalarListScalars = null;
 
             this.Doc = null;
 
