@@ -165,9 +165,7 @@ namespace CalroVex.VelroLio.Controls
                 }
                 else
                 {
-                    var focusedElement = Keyboard.FocusedElement as UIElement;
-
-                    var uie = focusedElement;
+                    var uie = Keyboard.FocusedElement as UIElement;
                     if (uie != null)
                     {
                         var tRequest = new TraversalRequest(FocusNavigationDirection.Next);

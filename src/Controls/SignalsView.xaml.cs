@@ -56,7 +56,7 @@ namespace CalroVex.VelroLio.Controls
             if (_mOldRow != null)
                 _mOldRow.BorderThickness = new Thickness(0);
 
-            dataGridRow.BorderBrush = (Brush) Brushes.Gold;
+            dataGridRow.BorderBrush = Brushes.Gold;
 
             // Gold top border when hovering above the dragged row's start, bottom border below it,
             // none on it, matching where the row will land.

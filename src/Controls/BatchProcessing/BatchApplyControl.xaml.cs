@@ -152,17 +152,17 @@ namespace CalroVex.VelroLio.Controls.BatchProcessing
             {
                 // Only checked selections are listed, one per line. With only the report template
                 // checked the result is a single line; with nothing checked it is an empty string.
-                if (((IAnalysisAndReportingSelectionsUI)DataContext).ApplyAnalysisTemplate)
+                if (ui.ApplyAnalysisTemplate)
                 {
-                    sb.AppendLine(CommonStrings.AnalysisTemplate + ": " + ((IAnalysisAndReportingSelections)ui).AnalysisTemplatePath);
+                    sb.AppendLine(CommonStrings.AnalysisTemplate + ": " + ui.AnalysisTemplatePath);
                 }
-                if (((IAnalysisAndReportingSelectionsUI)DataContext).ApplyReportTemplate)
+                if (ui.ApplyReportTemplate)
                 {
-                    sb.AppendLine(CommonStrings.ReportingTemplate + ": " + ((IAnalysisAndReportingSelections)ui).ReportTemplatePath);
+                    sb.AppendLine(CommonStrings.ReportingTemplate + ": " + ui.ReportTemplatePath);
                 }
-                if (((IAnalysisAndReportingSelectionsUI)DataContext).SendResultsToControlChart)
+                if (ui.SendResultsToControlChart)
                 {
-                    sb.AppendLine(CommonStrings.ControlChart + ": " + ((IAnalysisAndReportingSelections)ui).ControlChartPath);
+                    sb.AppendLine(CommonStrings.ControlChart + ": " + ui.ControlChartPath);
                 }
             }
 
