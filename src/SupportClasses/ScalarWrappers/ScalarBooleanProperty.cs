@@ -66,7 +66,7 @@ namespace CalroVex.VelroLio.SupportClasses.ScalarWrappers
         /// </summary>
         public bool Value
         {
-            get { return (bool)_value; }
+            get { return _value; }
             // The field is updated and PropertyChanged raised even for list scalars, where the
             // scalar itself is left unchanged.
             set
@@ -119,8 +119,7 @@ namespace CalroVex.VelroLio.SupportClasses.ScalarWrappers
                 {
                     // If GetBool throws, the previous value is kept, but Value is still raised so
                     // bindings re-read it.
-                    var value = newScalar.GetBool();
-                     _value = value;
+                    _value = newScalar.GetBool();
                 }
                 catch (Exception exc)
                 {
@@ -147,7 +146,7 @@ namespace CalroVex.VelroLio.SupportClasses.ScalarWrappers
             }
             else if (scalar.StorageType == ValueStorageType.Bool)
             { 
-                return (bool)scalar.GetBool();
+                return scalar.GetBool();
             }
             else
                 return false;

@@ -101,8 +101,7 @@ namespace CalroVex.VelroLio.SupportClasses.ScalarWrappers
                 try
                 {
                     // If GetString throws, the old text stays but Value is still raised.
-                    var value = newScalar.GetString();
-                    _value = value;
+                    _value = newScalar.GetString();
                 }
                 catch (Exception exc)
                 {

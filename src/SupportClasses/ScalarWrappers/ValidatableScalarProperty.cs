@@ -105,18 +105,18 @@ namespace CalroVex.VelroLio.SupportClasses.ScalarWrappers
 
     //build the range text string
     IVariableDisplay variable = VariablesHandler.GetVariable(VariableGuid);
-    string myString = "";
+    string rangeText = "";
     try
     {
      // Any failure while building the text yields an empty range string.
-     myString = LimitsPool.MakeRangeString(ScalarReference, variable, VariablesHandler.VariablePreferences, Limits);
+     rangeText = LimitsPool.MakeRangeString(ScalarReference, variable, VariablesHandler.VariablePreferences, Limits);
     }
     catch (Exception)
     {
     }
 
     // return the range text string
-    return myString;
+    return rangeText;
    }
   }
   public override string Value
@@ -151,8 +151,7 @@ namespace CalroVex.VelroLio.SupportClasses.ScalarWrappers
     }
     // With no handler, fixed-point format is used and precision is clamped to at least 0, so -1
     // gives "f0"; below -1 the value is first rounded to tens, hundreds and so on.
-    var precision = Precision;
-    precision = Math.Max(precision, 0);
+    var precision = Math.Max(Precision, 0);
     var approx = _value;
     if (Precision < -1)
     {
@@ -458,8 +457,7 @@ namespace CalroVex.VelroLio.SupportClasses.ScalarWrappers
   /// </summary>
   private double GetScalarDoubleValue(Scalar scalar)
   {
-   ValueStorageType variableVariableStorageType = scalar.StorageType;
-   switch (variableVariableStorageType)
+   switch (scalar.StorageType)
    {
     case ValueStorageType.ST_LONG:
      return scalar.GetLong();
@@ -504,9 +502,9 @@ namespace CalroVex.VelroLio.SupportClasses.ScalarWrappers
   {
 
    // The clone shares this scalar and the same limit pools and subscribes to their events.
-   ValidatableScalarProperty newScalar = new ValidatableScalarProperty(ScalarReference, Limits, Truncate, Precision);
-   newScalar.CopyFrom(this);
-   return newScalar;
+   ValidatableScalarProperty clone = new ValidatableScalarProperty(ScalarReference, Limits, Truncate, Precision);
+   clone.CopyFrom(this);
+   return clone;
   }
 
   public override void CopyFrom(object o)
