@@ -117,7 +117,7 @@ namespace CalroVex.VelroLio.SupportClasses.Validators
 
             string minText = "";
             string maxText = "";
-            string valueText = "";
+            string unitsText = "";
 
             //No units to use, use generic min max 
             if (variableGuid == Guid.Empty)
@@ -162,7 +162,7 @@ namespace CalroVex.VelroLio.SupportClasses.Validators
                     minText = variable.Format(minValue, handler.VariablePreferences, handler.UserOverrides);
                     maxText = variable.Format(maxValue, handler.VariablePreferences, handler.UserOverrides);
                     // The current unit text becomes the third format argument of the message.
-                    valueText = variable.GetCurrentUnits(handler.VariablePreferences);
+                    unitsText = variable.GetCurrentUnits(handler.VariablePreferences);
                 }
             }
 
@@ -170,17 +170,17 @@ namespace CalroVex.VelroLio.SupportClasses.Validators
             ///a non-fully qualified resource identifier (INT-5794). If its a resource identifier, we'll request 
             ///identification from the assemblies resource manager.
             string message = "";
-            string manager = "";
+            string resourceKey = "";
             // The resource name may be qualified, so only the part after the last dot is used as
             // the key; "X.RangeErrorUnits" becomes "RangeErrorUnits".
             if ((ErrorMessageResourceName.IndexOf(".")) == -1)
             {
-                manager = ErrorMessageResourceName;
+                resourceKey = ErrorMessageResourceName;
             }
             else
             {
                 int indexOfDot = ErrorMessageResourceName.LastIndexOf('.');
-                manager = ErrorMessageResourceName.Substring(indexOfDot + 1);
+                resourceKey = ErrorMessageResourceName.Substring(indexOfDot + 1);
             }
 
             // The resource manager is created once and reused by later validations of this
@@ -200,9 +200,9 @@ namespace CalroVex.VelroLio.SupportClasses.Validators
 
             if (message != "Unknown error")
             {
-                message = _resourceManager.GetString(manager);
+                message = _resourceManager.GetString(resourceKey);
                 // Format arguments: {0} min, {1} max, {2} units.
-                message = string.Format(message, minText, maxText, valueText);
+                message = string.Format(message, minText, maxText, unitsText);
             }
 
             if (_absoluteRange)

@@ -18,8 +18,8 @@ namespace CalroVex.VelroLio.SupportClasses.Validators
 
         protected override ValidationResult IsValid(object value, ValidationContext validationContext)
         {
-            bool obj = (bool)value;
-            if (!obj)
+            bool enabled = (bool)value;
+            if (!enabled)
             {
                 return null;
             }

@@ -60,8 +60,7 @@ namespace CalroVex.VelroLio.SupportClasses.Validators
                     return _value.ToString();
                 }
 
-                int formatDecimals = _precision;
-                formatDecimals = Math.Max(formatDecimals, 0);    //only negative value is already handled, null case default to 0th decimal
+                int formatDecimals = Math.Max(_precision, 0);    //only negative value is already handled, null case default to 0th decimal
 
                 double valueToFormat = _value;
                 //negative value case, truncate and reset formatedecimals to 0 for formatting

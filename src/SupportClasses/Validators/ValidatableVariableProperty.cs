@@ -169,9 +169,7 @@ namespace CalroVex.VelroLio.SupportClasses.Validators
                     // precision is clamped to zero, e.g. precision -1 gives "f0" and 2.5 shows as
                     // "2" or "3" by rounding, and below -1 the value is first rounded to tens,
                     // hundreds and so on.
-                    int precision = Precision;
-
-                    precision = System.Math.Max(precision, 0);
+                    int precision = System.Math.Max(Precision, 0);
 
                     double value = _value;
 
