@@ -52,10 +52,10 @@ namespace CalroVex.VelroLio.ValidationRules
                 return new ValidationResult(false, "Value is not a known type ");
             }
             
-            var multiBindingExpressionData = bindingExpression.DataItem;
+            var dataItem = bindingExpression.DataItem;
 
             // A null DataItem means the binding has no source yet, so the value counts as valid.
-            if (multiBindingExpressionData == null)
+            if (dataItem == null)
             {
                 //Don't process values that are not set during init
                 return new ValidationResult(true, null);
@@ -70,15 +70,15 @@ namespace CalroVex.VelroLio.ValidationRules
 
             // Reads the bound property by reflection; only a simple property name resolves, and a
             // missing property or a non-string value ends up null.
-            var getPropertyValueResult =
-                multiBindingExpressionData.GetType().GetProperty(path)?.GetValue(multiBindingExpressionData, null) as string;
+            var propertyValue =
+                dataItem.GetType().GetProperty(path)?.GetValue(dataItem, null) as string;
 
-            if (getPropertyValueResult == null)
+            if (propertyValue == null)
             {
                 return new ValidationResult(false, "Value is not a known type ");
             }
 
-            switch (CheckForFile(getPropertyValueResult, Extension))
+            switch (CheckForFile(propertyValue, Extension))
             {
                 case FileCheckEnum.DoesNotExist:
                     return new ValidationResult(false, CommonStrings.InvalidPath);

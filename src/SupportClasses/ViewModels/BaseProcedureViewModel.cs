@@ -583,8 +583,8 @@ namespace CalroVex.VelroLio.SupportClasses.ViewModels
 
                 // Any scalar whose variable is marked as a variable list also gets a scalar list
                 // wrapper, whatever its storage type.
-                IVariableDisplay var = AppVariablesHelper.VariablesHandler.GetVariable(scalar.VariableId);
-                if (var != null && var.IsVariableList)
+                IVariableDisplay variable = AppVariablesHelper.VariablesHandler.GetVariable(scalar.VariableId);
+                if (variable != null && variable.IsVariableList)
                 {
                     scalarListBindings.Add(new ScalarScalarListProperty(scalar));
                 }
